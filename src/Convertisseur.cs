@@ -25,7 +25,7 @@ namespace DWGConverter
 
         /// <summary>
         /// Returns a result for every input instead of throwing, since any exception is caught
-        /// below and becomes a failed response with IntRapport left at 0.
+        /// below and becomes a failed response with IntRapport at -1.
         /// </summary>
         public static ReponseConversion ConversionPDF(string _Chemin)
         {
@@ -58,9 +58,9 @@ namespace DWGConverter
 
                     //on rajoute les arguments             
                     //à la fin du rapport de conversion une ligne indique le resultat de la conversion
-                    string CheminPdfTemporaire = Path.GetTempFileName();
-                    // GetTempFileName creates an empty .tmp file, and only the path is renamed
-                    // here, so the converter writes to a .pdf path that does not exist yet.
+                    string CheminPdfTemporaire = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                    // GetRandomFileName creates no file, and only the path is renamed here, so
+                    // the converter writes to a .pdf path that does not exist yet.
                     CheminPdfTemporaire = Path.ChangeExtension(CheminPdfTemporaire, ".pdf");
                     Conversion.StartInfo.Arguments = ($"/r" +
                             $" /l \"{Path.Combine(Application.StartupPath, "LogConvertisseur.txt")}\" " +//On précise le fichier rapport de conversion
@@ -73,6 +73,8 @@ namespace DWGConverter
                             $" /d \"{CheminPdfTemporaire}\" " +
                             $"\"{_Chemin}\"");
 
+                    //Un convertisseur arrêté sans écrire de rapport ne doit pas laisser relire celui de la conversion précédente
+                    File.Delete(Path.Combine(Application.StartupPath, "LogConvertisseur.txt"));
                     Conversion.Start();
 
                     try
@@ -175,6 +177,7 @@ namespace DWGConverter
                 return new ReponseConversion()
                 {
                     SuccesConversion = false,
+                    IntRapport = -1,
                     MessageRetour = "AcmeCADConverter est introuvable . " + Exception.Message
                 };
             }

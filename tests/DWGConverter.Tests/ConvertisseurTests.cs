@@ -73,10 +73,14 @@ namespace DWGConverter.Tests
         }
 
         //Le convertisseur reste bloqué à l'ouverture d'un tube nommé sans écrivain :
-        //Réessayer attend encore 45 s, puis le bouton par défaut (Annuler) l'arrête
+        //Réessayer attend encore 45 s, puis le bouton par défaut (Annuler) l'arrête ;
+        //le rapport d'une conversion réussie juste avant n'est pas repris
         [Fact]
         public void ConvertisseurQuiNeRepondPlusEstArreteApresAnnuler()
         {
+            string dessin = Path.GetTempFileName();
+            File.WriteAllText(dessin, "AC1032");
+            Assert.True(Convertisseur.ConversionPDF(dessin).SuccesConversion);
             string tube = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             Process.Start("mkfifo", "\"" + tube + "\"").WaitForExit();
             int boites = 0;
@@ -101,13 +105,15 @@ namespace DWGConverter.Tests
             try
             {
                 reponses.Start();
-                var conversion = new Thread(() => Convertisseur.ConversionPDF(tube));
+                ReponseConversion reponse = null;
+                var conversion = new Thread(() => reponse = Convertisseur.ConversionPDF(tube));
                 conversion.IsBackground = true;
                 conversion.Start();
 
                 Assert.True(conversion.Join(150000));
                 Assert.Equal(2, boites);
                 Assert.Equal("Pas de réponse", titre);
+                Assert.False(reponse.SuccesConversion);
             }
             finally
             {
