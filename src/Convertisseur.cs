@@ -141,25 +141,21 @@ namespace DWGConverter
                                 reponseConversion.SuccesConversion = true;
                                 break;
                             }
-                            ;
                         case 1:
                             {
                                 reponseConversion.MessageRetour = "L'opération a échouée à cause d'une mémoire insuffisante (Code rapport 1)";
                                 break;
                             }
-                            ;
                         case 2:
                             {
                                 reponseConversion.MessageRetour = "Le dessin a échoué (Code rapport 2)";
                                 break;
                             }
-                            ;
                         case 3:
                             {
                                 reponseConversion.MessageRetour = "L'ouverture du fichier a échouée (Code rapport 3)";
                                 break;
                             }
-                            ;
                     }
                     // The path is set even when conversion fails, so callers should check
                     // SuccesConversion before opening it.
