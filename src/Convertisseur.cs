@@ -165,16 +165,16 @@ namespace DWGConverter
                     return reponseConversion;
                 }
             }
-            catch (Exception Exception)//AcmeCADConverter est introuvable
+            catch (Exception ex)//AcmeCADConverter est introuvable
             {
-                Console.WriteLine("AcmeCADConverter est introuvable . " + Exception.Message);
+                Console.WriteLine("AcmeCADConverter est introuvable . " + ex.Message);
                 // This also catches a report file that cannot be read or parsed, not only a
                 // missing converter, so the message can be misleading.
                 return new ReponseConversion()
                 {
                     SuccesConversion = false,
                     IntRapport = -1,
-                    MessageRetour = "AcmeCADConverter est introuvable . " + Exception.Message
+                    MessageRetour = "AcmeCADConverter est introuvable . " + ex.Message
                 };
             }
         }
